@@ -534,10 +534,10 @@ namespace ShopAtHand
             if (rstring == "Registered")
             { Game.RegFlg = 1; }
 
-            // ClipBox must have focus before GetFocus so that m_msg targets ClipBox's window. All
-            // later WM_PASTE and WM_COPY messages go to that handle.
+            // m_msg targets ClipBox's window. All later WM_PASTE and WM_COPY messages go to that
+            // handle.
             ClipBox.Focus();
-            IntPtr hWnd = GetFocus();
+            IntPtr hWnd = ClipBox.Handle;
             m_msg = Message.Create(hWnd, 0, IntPtr.Zero, IntPtr.Zero);
 
             // Focus moves back to the entry box only after ClipBox's handle has been taken.

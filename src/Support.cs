@@ -84,10 +84,10 @@ return grnd.Next(tmin,tmax+1);
 
 	public static string  apppath()
 	{
-	  String localpath = Assembly.GetExecutingAssembly().GetName().CodeBase;
+	  String localpath = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath;
 		String tpath = System.IO.Path.GetDirectoryName(localpath);
 	  	  
-	  tpath = tpath.Substring(tpath.Length - tpath.ToString().Length, tpath.ToString().Length) + "\\";
+	  tpath = tpath.Substring(tpath.Length - tpath.ToString().Length, tpath.ToString().Length) + Path.DirectorySeparatorChar;
 	  
 	  return tpath;
 	}

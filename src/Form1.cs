@@ -462,7 +462,7 @@ namespace ShopAtHand
             else
             { MiAutoSort.Checked = false; }
             if (Game.AutoHide == 1)
-            { MiAutoHide.Checked = true; }
+            { MiAutoHide.Checked = true; MiAutoSort.Enabled = false; }
             else
             { MiAutoHide.Checked = false; }
             if (Game.AutoCap == 1)

@@ -155,7 +155,7 @@ namespace ShopAtHand
 
         private void menuItem5_Click(object sender, EventArgs e)
         {
-            Support.runie("file://" + Support.apppath() + @"\help\Register.htm");
+            Support.runie("file://" + Support.apppath() + System.IO.Path.Combine("help", "Register.htm"));
         }
 
         /// <summary>

@@ -688,7 +688,7 @@ namespace ShopAtHand
 
         private void MiHelp_Click(object sender, System.EventArgs e)
         {
-            Support.runie(@"file://" + Support.apppath() + @"\help\Main.htm");
+            Support.runie(@"file://" + Support.apppath() + Path.Combine("help", "Main.htm"));
         }
 
         private void MiRegister_Click(object sender, System.EventArgs e)
@@ -840,8 +840,9 @@ namespace ShopAtHand
 		private void NewText_TextChanged(object sender, System.EventArgs e)
 		{
             // Assigning Text here can raise TextChanged again. The next pass finds no line break
-            // left and the caps already applied, so it does not change the text again.
-            NewText.Text = NewText.Text.Replace("\r\n", "");
+            // left and the caps already applied, so it does not change the text again. Enter
+            // leaves "\r\n" on the handheld and Environment.NewLine ("\n") under Mono.
+            NewText.Text = NewText.Text.Replace("\r\n", "").Replace(Environment.NewLine, "");
             if (NewText.Text.Length == 0)
             { return; }
 

@@ -35,6 +35,7 @@ namespace ShopAtHand
 		}
 		
 		
+		[StructLayout(LayoutKind.Sequential)]
 		public class ProcessInfo
 	{
 	public int Process;

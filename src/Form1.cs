@@ -599,7 +599,7 @@ namespace ShopAtHand
 
         public DateTime CheckDateFile(ref string treg)
         {
-            FileStream fr;
+            FileStream fr = null;
             BinaryReader br;
             BinaryWriter bw;
             DateTime dr;
@@ -626,6 +626,7 @@ namespace ShopAtHand
 
                 // Any failure to open, read or parse the file ends here. The file is recreated
                 // with today's date and an empty key, so the demo period counts from this run.
+                if (fr != null) fr.Close();
                 fr = new FileStream(@"\windows\" + Game.regname, FileMode.Create);
                 br = new BinaryReader(fr);
                 bw = new BinaryWriter(fr);

@@ -49,10 +49,20 @@ namespace ShopAtHand.Tests
             work.Add(delegate
             {
                 try { test(); }
-                catch (Exception e) { error = e; }
+                catch (Exception e)
+                {
+                    error = e;
+                    // Windows a failed test left open would stand in the way of the next tests.
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        form.Controls.OfType<PPCForm>().ToList().ForEach(form.Controls.Remove);
+                        form.Dispose();
+                    }
+                }
                 finally { done.Set(); }
             });
-            done.Wait();
+            if (!done.Wait(60000))
+                throw new TimeoutException("The test waited a minute for the window.");
             if (error != null)
                 ExceptionDispatchInfo.Capture(error is TargetInvocationException ? error.InnerException : error).Throw();
         }

@@ -15,6 +15,18 @@ namespace ShopAtHand.Tests
             return Ui.Get<MenuItem>(form, name);
         }
 
+        /// <summary>
+        /// Held below the last row, the menu's actions on an item are disabled; held on the row
+        /// at y, they are enabled.
+        /// </summary>
+        static void HoldOpensTheMenu(Form1 form, ShopList list, string menu, int y, params string[] needSelection)
+        {
+            Assert.True(Ui.Hold(form, list, menu, 50, 100));
+            Assert.All(needSelection, name => Assert.False(Item(form, name).Enabled));
+            Assert.True(Ui.Hold(form, list, menu, 50, y));
+            Assert.All(needSelection, name => Assert.True(Item(form, name).Enabled));
+        }
+
         [Fact]
         public void StartOpensTheMainWindowInDemoMode()
         {
@@ -167,11 +179,7 @@ namespace ShopAtHand.Tests
                 Form1 form = Ui.Fresh();
                 Ui.Type(form, "milk\r");
                 Ui.Type(form, "bread\r");
-                string[] needSelection = { "menuItem3", "menuItem4", "menuItem6", "menuItem7" };
-                Assert.True(Ui.Hold(form, form.mL1, "ShopMenu", 50, 100));
-                Assert.All(needSelection, name => Assert.False(Item(form, name).Enabled));
-                Assert.True(Ui.Hold(form, form.mL1, "ShopMenu", 50, 18));
-                Assert.All(needSelection, name => Assert.True(Item(form, name).Enabled));
+                HoldOpensTheMenu(form, form.mL1, "ShopMenu", 18, "menuItem3", "menuItem4", "menuItem6", "menuItem7");
 
                 Assert.Contains("bad", Ui.NativeOutput(() => Ui.Click(form, "menuItem3")));
                 Ui.Type(form, "eggs");
@@ -201,11 +209,7 @@ namespace ShopAtHand.Tests
                 Form1 form = Ui.Fresh();
                 Ui.Type(form, "call mom");
                 Ui.Click(form, "AddReminder");
-                string[] needSelection = { "menuItem9", "menuItem11", "menuItem13", "menuItem14" };
-                Assert.True(Ui.Hold(form, form.mL2, "RemMenu", 50, 100));
-                Assert.All(needSelection, name => Assert.False(Item(form, name).Enabled));
-                Assert.True(Ui.Hold(form, form.mL2, "RemMenu", 50, 6));
-                Assert.All(needSelection, name => Assert.True(Item(form, name).Enabled));
+                HoldOpensTheMenu(form, form.mL2, "RemMenu", 6, "menuItem9", "menuItem11", "menuItem13", "menuItem14");
 
                 Ui.Type(form, "call dad");
                 Ui.Click(form, "menuItem9");

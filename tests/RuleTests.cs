@@ -9,20 +9,11 @@ namespace ShopAtHand.Tests
     /// <summary>The rules the jobs rest on.</summary>
     public class RuleTests
     {
-        static NORLAVIO OpenList(string path, FileMode mode)
-        {
-            NORLAVIO list = new NORLAVIO();
-            list.AddStringField(25);
-            list.AddIntegerField();
-            Assert.Equal(1, list.OpenDatabase(path, mode));
-            return list;
-        }
-
         [Fact]
         public void RecordFileLayout()
         {
             string path = Path.GetTempFileName();
-            NORLAVIO list = OpenList(path, FileMode.Create);
+            NORLAVIO list = Ui.OpenList(path, FileMode.Create);
             list.SetStrField(0, "Milk");
             list.SetIntField(1, 7);
             list.WriteCurrentRecord(2);
@@ -41,7 +32,7 @@ namespace ShopAtHand.Tests
         public void RecordFileReading()
         {
             string path = Path.GetTempFileName();
-            NORLAVIO list = OpenList(path, FileMode.Create);
+            NORLAVIO list = Ui.OpenList(path, FileMode.Create);
             list.SetStrField(0, new string('x', 30));
             list.SetIntField(1, 3);
             list.WriteCurrentRecord(2);

@@ -53,11 +53,7 @@ namespace ShopAtHand.Tests
                 {
                     error = e;
                     // Windows a failed test left open would stand in the way of the next tests.
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        form.Controls.OfType<PPCForm>().ToList().ForEach(form.Controls.Remove);
-                        form.Dispose();
-                    }
+                    Application.OpenForms.Cast<Form>().ToList().ForEach(Stop);
                 }
                 finally { done.Set(); }
             });
@@ -123,10 +119,10 @@ namespace ShopAtHand.Tests
             return Start();
         }
 
-        public static void Stop(Form1 form)
+        public static void Stop(Form form)
         {
             // Game keeps one corner picture for every start of the window.
-            form.Controls.Remove(Game.gwin);
+            form.Controls.OfType<PPCForm>().ToList().ForEach(form.Controls.Remove);
             form.Dispose();
         }
 
@@ -242,13 +238,20 @@ namespace ShopAtHand.Tests
             }
         }
 
-        /// <summary>A list file of count unticked items, "Item 00" and on.</summary>
-        public static void WriteList(string name, int count)
+        /// <summary>A list file opened with the fields ShopList gives it: a name and a status.</summary>
+        public static NORLAVIO OpenList(string path, FileMode mode)
         {
             NORLAVIO list = new NORLAVIO();
             list.AddStringField(25);
             list.AddIntegerField();
-            list.OpenDatabase(Dir + name, FileMode.Create);
+            Xunit.Assert.Equal(1, list.OpenDatabase(path, mode));
+            return list;
+        }
+
+        /// <summary>A list file of count unticked items, "Item 00" and on.</summary>
+        public static void WriteList(string name, int count)
+        {
+            NORLAVIO list = OpenList(Dir + name, FileMode.Create);
             for (int i = 0; i < count; i++)
             {
                 list.SetStrField(0, "Item " + i.ToString("00"));

@@ -26,12 +26,14 @@ namespace ShopAtHand
 		}
 		 public void AddStringField(int tLen)
 		  {
+		  int tPrefix = (tLen < 128) ? 1 : 2;	// BinaryWriter's length prefix
 		  FieldType[FieldIndex]=1;
 		  FieldPos[FieldIndex] = FieldOffset;
-		  FieldLens[FieldIndex]=tLen+1;
-		  FieldOffset = FieldOffset + tLen+1;
+		  FieldLens[FieldIndex]=tLen+tPrefix;
+		  CurRecordStrings[FieldIndex]="";
+		  FieldOffset = FieldOffset + tLen+tPrefix;
 		  FieldIndex = FieldIndex + 1;
-		  RecordLen = RecordLen + tLen+1;
+		  RecordLen = RecordLen + tLen+tPrefix;
 		  }
 		  
 		 public void AddIntegerField()
@@ -192,7 +194,7 @@ namespace ShopAtHand
 		  {
 		 case 1:
 		 		
-		return System.Convert.ToInt32(CurRecordStrings[Index]);
+		return System.Convert.ToSingle(CurRecordStrings[Index]);
 
 		 case 2:
 			 	
@@ -248,9 +250,9 @@ namespace ShopAtHand
 
 		 if(tpos==0)
 		     {
+		     tpos = RecordCount() + 1;  // append mode
 		     RecordWrite.BaseStream.Seek( 0, SeekOrigin.End );
 				RecordWrite.Write(tstat); 
-		     tpos = RecordCount();  // append mode
 		     } 
 		 
 		 for (i=0; i<=FieldIndex-1; i++)
@@ -258,7 +260,7 @@ namespace ShopAtHand
 		     switch(FieldType[i])
 			 {
 			 case 1:
-					RecordWrite.Write(CurRecordStrings[i].PadRight(FieldLens[i]-1,'\0'));
+					WriteStringField(i);
 				break;
 			 case 2:
 					RecordWrite.Write((Int32) CurRecordIntegers[i]);
@@ -290,7 +292,7 @@ namespace ShopAtHand
 		     switch(FieldType[i])
 			 {
 			 case 1:
-					RecordWrite.Write(CurRecordStrings[i].PadRight(FieldLens[i]-1,'\0'));
+					WriteStringField(i);
 				break;
 			 case 2:
 					RecordWrite.Write((Int32) CurRecordIntegers[i]);
@@ -322,7 +324,7 @@ namespace ShopAtHand
 		     switch(FieldType[i])
 			 {
 			 case 1:
-					RecordWrite.Write(CurRecordStrings[i].PadRight(FieldLens[i]-1,'\0'));
+					WriteStringField(i);
 				break;
 			 case 2:
 					RecordWrite.Write((Int32) CurRecordIntegers[i]);
@@ -335,6 +337,19 @@ namespace ShopAtHand
 		RecordWrite.Flush();
 		}
 		
+		// A string field is its length prefix and then always the same number of UTF-8 bytes:
+		// the text, cut to fit, padded with NULs. So every record keeps its place in the file.
+		private void WriteStringField(int Index)
+		{
+		 int tLen = FieldLens[Index]-1;
+		 if( tLen > 128)
+		 	 tLen = tLen-1;
+		 string Value = CurRecordStrings[Index];
+		 while( System.Text.Encoding.UTF8.GetByteCount(Value) > tLen)
+		 	 Value = Value.Substring(0, Value.Length-1);
+		 RecordWrite.Write(Value + new string('\0', tLen-System.Text.Encoding.UTF8.GetByteCount(Value)));
+		}
+
 		public int ReadRecord(int Record)
 		{
 		byte tstat;

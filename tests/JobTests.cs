@@ -90,13 +90,15 @@ namespace ShopAtHand.Tests
             Ui.Run(() =>
             {
                 Form1 form = Ui.Fresh();
+                // "é" takes two bytes in the file and its record still ends where the next begins.
+                Ui.Type(form, "café\r");
                 Ui.Type(form, "milk\r");
                 Ui.Type(form, "call mom");
                 Ui.Click(form, "AddReminder");
                 Ui.Stop(form);
                 Assert.True(File.Exists(Ui.Dir + "SList") && File.Exists(Ui.Dir + "PList"));
                 form = Ui.Start();
-                Assert.Equal(new[] { "Milk" }, Ui.Items(form.mL1));
+                Assert.Equal(new[] { "Café", "Milk" }, Ui.Items(form.mL1));
                 Assert.Equal(new[] { "Call Mom" }, Ui.Items(form.mL2));
                 Ui.Stop(form);
             });

@@ -25,6 +25,23 @@ namespace ShopAtHand.Tests
             "Milk".Select(c => (byte)c).ToArray().CopyTo(record, 2);
             record[27] = 7;
             Assert.Equal(new byte[31].Concat(record), File.ReadAllBytes(path));
+            // Text of more bytes than characters, or a field of 128 or more, keeps the record's size.
+            list = Ui.OpenList(path, FileMode.Create);
+            list.SetStrField(0, "Crème brûlée");
+            list.WriteCurrentRecord(1);
+            list.WriteCurrentRecord(2);
+            Assert.Equal(62, list.RecordWrite.BaseStream.Length);
+            list.CloseDatabase();
+            NORLAVIO wide = new NORLAVIO();
+            wide.AddStringField(128);
+            wide.AddIntegerField();
+            wide.OpenDatabase(path, FileMode.Create);
+            wide.SetIntField(1, 5);
+            wide.WriteCurrentRecord(1);
+            wide.WriteCurrentRecord(2);
+            wide.ReadRecord(1);
+            Assert.Equal(5, wide.IntField(1));
+            wide.CloseDatabase();
             File.Delete(path);
         }
 
@@ -49,6 +66,13 @@ namespace ShopAtHand.Tests
             // A new record takes the first deleted place.
             Assert.Equal(1, list.AddCurrentRecord());
             Assert.Equal(2, list.RecordCount());
+            list.SetSngField(0, 2.5f);
+            Assert.Equal(2.5f, list.SngField(0));
+            list.CloseDatabase();
+            // With nothing set, records are added empty, each one after the last.
+            list = Ui.OpenList(path, FileMode.Create);
+            Assert.Equal(1, list.AddCurrentRecord());
+            Assert.Equal(2, list.AddCurrentRecord());
             list.CloseDatabase();
             File.Delete(path);
         }

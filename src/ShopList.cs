@@ -61,8 +61,8 @@ namespace ShopAtHand
         private int ttvalue = 0; 
 		private float MaxDragUnits=0;
 		/// <summary>
-		/// -2 until the first tap and -1 after tapping below the last row. SelectedRecordItem
-		/// returns "" for either.
+		/// -2 until the first tap, and -1 after tapping below the last row or after the list is
+		/// cleared, read again or an item deleted. SelectedRecordItem returns "" for either.
 		/// </summary>
 		private int LastSelected=-2;
 		
@@ -296,6 +296,11 @@ namespace ShopAtHand
 			// CaseInsensitiveComparer only compares strings itself. For ShopItems it falls back to
 			// IComparable, so the order comes from ShopItems.CompareTo.
 			Array.Sort(sItems,0,Records,myComparerforward);
+			// The selected item may have moved, and LastSelected moves with it.
+			for(int i=0;i<Records;i++)
+			{
+				if(sItems[i].Selected==1){LastSelected=i;}
+			}
 		}
 		public void Save()
 		{
@@ -305,13 +310,14 @@ namespace ShopAtHand
 			if((sDB.OpenDatabase(Support.apppath()+mFileName,System.IO.FileMode.OpenOrCreate))==0)
 				return;
 			// The file's record count replaces Records. Items are written in their current array
-			// order to positions 1..count.
+			// order to positions 1..count, and each keeps its new position for UpdateRecord.
 			Records=sDB.RecordCount();
 			for(int LoopCount=0;LoopCount<Records;LoopCount++)
 			{
 				sDB.SetStrField(0,sItems[LoopCount].ItemName);
 				sDB.SetIntField(1,sItems[LoopCount].Status);
 				sDB.WriteCurrentRecord(LoopCount+1);
+				sItems[LoopCount].Record=LoopCount+1;
 			}
 			sDB.CloseDatabase();
 		}
@@ -380,6 +386,7 @@ namespace ShopAtHand
 			}
 			sDB.CloseDatabase();
 			
+			LastSelected=-1;
 			ReadList();      
 			// Refetch recordset from the database....otherwise all hell 
 			// brakes loose...because the record count an other internals 
@@ -388,6 +395,7 @@ namespace ShopAtHand
 		}
 		public void ForceRead()
 		{
+			LastSelected=-1;
 			ReadList();
 			UpdatedataAll();
 		}
@@ -401,6 +409,7 @@ namespace ShopAtHand
 			if(sDB.OpenDatabase(Support.apppath()+mFileName,System.IO.FileMode.Create)==0)
 				return;
 			Records=0;
+			LastSelected=-1;
 			sDB.CloseDatabase();
 			SetMaxOffset();
 			UpdatedataAll();
@@ -496,6 +505,7 @@ namespace ShopAtHand
 		{
 			set
 			{
+				if(LastSelected<0){return;}
 				sItems[LastSelected].ItemName=value;
 				UpdateRecord(LastSelected);
 				UpdatedataAll();

@@ -112,8 +112,12 @@ namespace ShopAtHand.Tests
                 Form1 form = Ui.Fresh();
                 Ui.Type(form, "milk\r");
                 Ui.Type(form, "bread\r");
+                Ui.Tap(form.mL1, 50, 18);
+                // Saved in sorted order, each item keeps its new place in the file.
+                form.mL1.Save();
                 Ui.Tap(form.mL1, 6, 6);
                 Assert.Equal(new[] { "Milk", "Bread" }, Ui.Items(form.mL1));
+                Assert.Equal("Milk", form.mL1.SelectedRecordItem);
                 Ui.Stop(form);
                 form = Ui.Start();
                 Assert.Equal(new[] { "Milk", "Bread" }, Ui.Items(form.mL1));
@@ -139,6 +143,8 @@ namespace ShopAtHand.Tests
                 Ui.Tap(form.mL1, 50, 100);
                 Assert.Equal(-1, form.mL1.SelectedRecord);
                 Assert.Equal("", form.mL1.SelectedRecordItem);
+                form.mL1.SelectedRecordItem = "Eggs";
+                Assert.Equal(new[] { "Bread", "Milk" }, Ui.Items(form.mL1));
                 Assert.All(form.mL1.sItems.Take(2), i => Assert.Equal(0, i.Selected));
                 Assert.Equal(form.mL1.BackColor.ToArgb(), Ui.Get<Bitmap>(form.mL1, "bm").GetPixel(100, 14).ToArgb());
                 Ui.Stop(form);
@@ -195,6 +201,7 @@ namespace ShopAtHand.Tests
                 Assert.Equal("This feature is not allowed in Demo Mode.", Ui.Messages.Last());
                 Ui.Click(form, "menuItem4");
                 Assert.Equal(new[] { "Bread" }, Ui.Items(form.mL1));
+                Assert.Equal("", form.mL1.SelectedRecordItem);
                 Ui.Stop(form);
                 form = Ui.Start();
                 Assert.Equal(new[] { "Bread" }, Ui.Items(form.mL1));
@@ -242,8 +249,10 @@ namespace ShopAtHand.Tests
                 Assert.Equal("Clear the Shopping List?", Ui.Messages.Last());
                 Assert.Equal(new[] { "Milk" }, Ui.Items(form.mL1));
                 Ui.Answer = DialogResult.Yes;
+                Ui.Tap(form.mL1, 50, 6);
                 Ui.Click(form, "ClearList1");
                 Assert.Empty(Ui.Items(form.mL1));
+                Assert.Equal("", form.mL1.SelectedRecordItem);
                 Assert.Equal(0, new FileInfo(Ui.Dir + "SList").Length);
                 Assert.Equal(new[] { "Call Mom" }, Ui.Items(form.mL2));
                 Ui.Click(form, "ClearList2");
@@ -265,7 +274,9 @@ namespace ShopAtHand.Tests
                 Ui.Tap(form.mL1, 6, 6);
                 Assert.Equal(new[] { "Milk", "Bread" }, Ui.Items(form.mL1));
                 Assert.False(Item(form, "MiAutoSort").Enabled);
+                Ui.Tap(form.mL1, 50, 6);
                 Ui.Click(form, "MiAutoHide");
+                Assert.Equal("", form.mL1.SelectedRecordItem);
                 Assert.True(Item(form, "MiAutoSort").Enabled);
                 Assert.Equal(new[] { "Bread", "Milk" }, Ui.Items(form.mL1));
                 Ui.Click(form, "MiAutoSort");

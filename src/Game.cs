@@ -99,7 +99,7 @@ namespace ShopAtHand
 		{
 			
 		
-		if( tframe > 8 )
+		if( tframe > 7 )
 		   {
 		  tframe = 0;
 		  tmr.Enabled = false;

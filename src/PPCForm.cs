@@ -228,6 +228,7 @@ namespace ShopAtHand
 		   }
 		  set
 		    {
+				mFormBrushColor = value;
 				PenBrush.Color = value;
 		   }
 	    }
@@ -394,6 +395,7 @@ namespace ShopAtHand
 			if(( tStyle > 4) || (tStyle < 0))
 				tStyle = 0;
 
+			fnt.Dispose();
 			fnt = new Font(tFont, tSize,fts[tStyle]);
 			}
 		public void BlitScreen()

@@ -123,7 +123,7 @@ namespace ShopAtHand
 			DarkPen.Dispose();
 			SliderBrush.Dispose();
 			SliderPen.Dispose();
-			SliderBrush.Dispose();
+			SliderBG.Dispose();
 			BackBrush.Dispose();
 			CheckBrushNo.Dispose();
 			CheckBrushYes.Dispose();
@@ -133,6 +133,7 @@ namespace ShopAtHand
 			BlackBrush.Dispose();
 			ForeBrush.Dispose();
 			bm.Dispose();
+			chbox.Dispose();
 		}
 		
 		
@@ -481,6 +482,7 @@ namespace ShopAtHand
 			{
 				base.BackColor=value;
 				// The brush is replaced so the next full redraw uses the new colour.
+				BackBrush.Dispose();
 				BackBrush=new SolidBrush(BackColor);
 			}
 		}
@@ -530,6 +532,7 @@ namespace ShopAtHand
 			set
 			{
 				base.ForeColor=value;
+				ForeBrush.Dispose();
 				ForeBrush=new SolidBrush(ForeColor);
 			}
 		}

@@ -13,6 +13,9 @@ namespace ShopAtHand
 		private static extern Int32 CreateProcess(string strImageName, string strCmdLine, IntPtr pProcessAttributes, IntPtr pThreadAttributes, Int32 bInheritsHandle, Int32 dwCreationFlags, IntPtr pEnvironment, IntPtr pCurrentDir, byte[] bArray, ProcessInfo oProc);
 	
 		
+		[DllImport("coredll.dll")]
+		private static extern bool CloseHandle(IntPtr hObject);
+		
 		[DllImport("CoreDll.dll", SetLastError=true)]
 		private static extern bool PlaySound(
 		string pszSound,IntPtr hMod, SoundFlags sf   );
@@ -68,6 +71,8 @@ byte[] b = new byte[1];
 b[0] = 0x80;
 
 CreateProcess(timagename, tstr, tProcAttr, tThreadAttr, tInherit, tFlags, tEnv, tCurDir, b, tproc);
+CloseHandle((IntPtr)tproc.Thread);
+CloseHandle((IntPtr)tproc.Process);
 		}
 		
 		 public static void  PlaySound(string tFile)

@@ -34,6 +34,12 @@ int CreateProcess(const char *image, const char *cmdline, void *process_attribut
     return 1;
 }
 
+/* CreateProcess above hands out no handles, so there is none to close. */
+int CloseHandle(void *handle)
+{
+    return handle != 0;
+}
+
 /* There is no sound here: prints the file and answers whether it exists. */
 int PlaySound(const char *sound, void *module, int flags)
 {

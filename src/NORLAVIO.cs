@@ -337,8 +337,9 @@ namespace ShopAtHand
 		RecordWrite.Flush();
 		}
 		
-		// A string field is its length prefix and then always the same number of UTF-8 bytes:
-		// the text, cut to fit, padded with NULs. So every record keeps its place in the file.
+		// A string field is its length prefix (one byte, or two from 128 on as AddStringField
+		// counts) and then always the same number of UTF-8 bytes: the text, cut to fit, padded
+		// with NULs. So every record keeps its place in the file.
 		private void WriteStringField(int Index)
 		{
 		 int tLen = FieldLens[Index]-1;

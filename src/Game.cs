@@ -126,7 +126,7 @@ namespace ShopAtHand
 			
 		public static void SaveSettings()
 		{
-		NORLAVIO settingsfile = new NORLAVIO();
+		RecordFile settingsfile = new RecordFile();
 		settingsfile.AddIntegerField();
 						
 		if( settingsfile.OpenDatabase(Support.apppath()+"settings", System.IO.FileMode.OpenOrCreate ) == 0)
@@ -157,7 +157,7 @@ namespace ShopAtHand
 		
 		public static void ReadSettings()
 		{
-		NORLAVIO settingsfile = new NORLAVIO();
+		RecordFile settingsfile = new RecordFile();
 		
 		settingsfile.AddIntegerField();
 

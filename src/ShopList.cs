@@ -257,7 +257,7 @@ namespace ShopAtHand
 		/// </summary>
 		private void ReadList()
 		{
-			NORLAVIO sDB=new NORLAVIO();
+			RecordFile sDB=new RecordFile();
 			sDB.AddStringField(25);
 			sDB.AddIntegerField();
 			
@@ -305,7 +305,7 @@ namespace ShopAtHand
 		}
 		public void Save()
 		{
-			NORLAVIO sDB=new NORLAVIO();
+			RecordFile sDB=new RecordFile();
 			sDB.AddStringField(25);
 			sDB.AddIntegerField();
 			if((sDB.OpenDatabase(Support.apppath()+mFileName,System.IO.FileMode.OpenOrCreate))==0)
@@ -324,7 +324,7 @@ namespace ShopAtHand
 		}
 		public void UpdateRecord(int trecord)
 		{
-			NORLAVIO sDB=new NORLAVIO();
+			RecordFile sDB=new RecordFile();
 			sDB.AddStringField(25);
 			sDB.AddIntegerField();
 			// FileMode.Open does not create the file. If it is missing, nothing is written.
@@ -368,7 +368,7 @@ namespace ShopAtHand
 			// rewritten with the remaining items at consecutive positions from 1.
 			sItems[tRecord].Status=10;                          //Set Deleted Flag
 			
-			NORLAVIO sDB=new NORLAVIO();
+			RecordFile sDB=new RecordFile();
 			sDB.AddStringField(25);
 			sDB.AddIntegerField();
 			if(sDB.OpenDatabase(Support.apppath()+mFileName,System.IO.FileMode.Create)==0)
@@ -402,7 +402,7 @@ namespace ShopAtHand
 		}
 		public void ClearList()
 		{
-			NORLAVIO sDB=new NORLAVIO();
+			RecordFile sDB=new RecordFile();
 			sDB.AddStringField(25);
 			sDB.AddIntegerField();
 			// FileMode.Create truncates the file. Leaving Records at 0 hides the old array

@@ -13,7 +13,7 @@ namespace ShopAtHand.Tests
         public void RecordFileLayout()
         {
             string path = Path.GetTempFileName();
-            NORLAVIO list = Ui.OpenList(path, FileMode.Create);
+            RecordFile list = Ui.OpenList(path, FileMode.Create);
             list.SetStrField(0, "Milk");
             list.SetIntField(1, 7);
             list.WriteCurrentRecord(2);
@@ -32,7 +32,7 @@ namespace ShopAtHand.Tests
             list.WriteCurrentRecord(2);
             Assert.Equal(62, list.RecordWrite.BaseStream.Length);
             list.CloseDatabase();
-            NORLAVIO wide = new NORLAVIO();
+            RecordFile wide = new RecordFile();
             wide.AddStringField(128);
             wide.AddIntegerField();
             wide.OpenDatabase(path, FileMode.Create);
@@ -49,7 +49,7 @@ namespace ShopAtHand.Tests
         public void RecordFileReading()
         {
             string path = Path.GetTempFileName();
-            NORLAVIO list = Ui.OpenList(path, FileMode.Create);
+            RecordFile list = Ui.OpenList(path, FileMode.Create);
             list.SetStrField(0, new string('x', 30));
             list.SetIntField(1, 3);
             list.WriteCurrentRecord(2);

@@ -239,9 +239,9 @@ namespace ShopAtHand.Tests
         }
 
         /// <summary>A list file opened with the fields ShopList gives it: a name and a status.</summary>
-        public static NORLAVIO OpenList(string path, FileMode mode)
+        public static RecordFile OpenList(string path, FileMode mode)
         {
-            NORLAVIO list = new NORLAVIO();
+            RecordFile list = new RecordFile();
             list.AddStringField(25);
             list.AddIntegerField();
             Xunit.Assert.Equal(1, list.OpenDatabase(path, mode));
@@ -251,7 +251,7 @@ namespace ShopAtHand.Tests
         /// <summary>A list file of count unticked items, "Item 00" and on.</summary>
         public static void WriteList(string name, int count)
         {
-            NORLAVIO list = OpenList(Dir + name, FileMode.Create);
+            RecordFile list = OpenList(Dir + name, FileMode.Create);
             for (int i = 0; i < count; i++)
             {
                 list.SetStrField(0, "Item " + i.ToString("00"));

@@ -3,10 +3,10 @@ using System.IO;
 
 namespace ShopAtHand
 {
-	public class NORLAVIO
+	public class RecordFile
 	{		  
 	     public string FileName;
-		 public FileStream NORLAVIOFileSystem;
+		 public FileStream RecordStream;
 		 public BinaryReader RecordRead;
 		 public BinaryWriter RecordWrite;
 		 int RecordDeleted;
@@ -21,7 +21,7 @@ namespace ShopAtHand
 		 int RecordLen=1;
 	     public int FileOpen = 0;
 
-		 public NORLAVIO()
+		 public RecordFile()
 		 {
 		}
 		 public void AddStringField(int tLen)
@@ -65,7 +65,7 @@ namespace ShopAtHand
 		
 		 try
 		   {
-		   NORLAVIOFileSystem = new FileStream(fname, tmode);
+		   RecordStream = new FileStream(fname, tmode);
 		   }
 		   
 		 catch
@@ -74,8 +74,8 @@ namespace ShopAtHand
 			return 0;
 			}
 		
-		  RecordRead = new BinaryReader(NORLAVIOFileSystem);
-			RecordWrite = new BinaryWriter(NORLAVIOFileSystem);
+		  RecordRead = new BinaryReader(RecordStream);
+			RecordWrite = new BinaryWriter(RecordStream);
 			FileName = fname;
 		    FileOpen = 1;
 			
@@ -86,10 +86,10 @@ namespace ShopAtHand
 		 if( FileOpen == 0)
 		 	 return;
 
-		 NORLAVIOFileSystem.Flush();
+		 RecordStream.Flush();
 	  	 RecordRead.Close();
 	     RecordWrite.Close();
- 		 NORLAVIOFileSystem.Close();
+ 		 RecordStream.Close();
 		 FileOpen = 0;
 		}
 				

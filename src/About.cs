@@ -165,8 +165,7 @@ namespace ShopAtHand
         private void Panel2_Paint(object sender, PaintEventArgs e)
         {
             Graphics graphics = e.Graphics;
-            Pen pen = new Pen(Color.Black);
-            pen.Color = Color.AliceBlue;
+            Pen pen = new Pen(Color.AliceBlue);
             graphics.DrawLine(pen, 1, this.Panel2.Height - 2, 1, 1);
             graphics.DrawLine(pen, 1, 1, this.Panel2.Width - 2, 1);
             pen.Color = Color.SteelBlue;
@@ -181,8 +180,7 @@ namespace ShopAtHand
         private void Panel1_Paint(object sender, PaintEventArgs e)
         {
             Graphics graphics = e.Graphics;
-            Pen pen = new Pen(Color.Black);
-            pen.Color = Color.AliceBlue;
+            Pen pen = new Pen(Color.AliceBlue);
             graphics.DrawLine(pen, 1, this.Panel1.Height - 2, 1, 1);
             graphics.DrawLine(pen, 1, 1, this.Panel1.Width - 2, 1);
             pen.Color = Color.SteelBlue;

@@ -408,7 +408,7 @@ namespace ShopAtHand
             // 
             // Form1
             // 
-            this.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(182)), ((System.Byte)(156)), ((System.Byte)(131)));
+            this.BackColor = System.Drawing.Color.FromArgb(182, 156, 131);
             this.Controls.Add(this.ClearList2);
             this.Controls.Add(this.ClearList1);
             this.Controls.Add(this.ClipBox);
@@ -483,7 +483,7 @@ namespace ShopAtHand
 			mL1.Height = 159;
 			mL1.Width = 117;
 			mL1.FileName = "SList";
-			mL1.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(153)));
+			mL1.BackColor = System.Drawing.Color.FromArgb(255, 255, 153);
             this.Controls.Add(mL1);
 			mL1.ActionChange += new ShopAtHand.ShopList.ActionChangeEventHandler(mL1_ActionChange);
 			mL1.SelectionChange += new ShopAtHand.ShopList.SelectionChangeEventHandler(mL1_SelectionChange);
@@ -496,8 +496,8 @@ namespace ShopAtHand
 			mL2.Height = 159;
 			mL2.Width = 117;
 			mL2.FileName = "PList";
-			mL2.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(255)), ((System.Byte)(255)), ((System.Byte)(153)));
-            mL2.CheckColorYes = System.Drawing.Color.FromArgb(((System.Byte)(150)), ((System.Byte)(150)), ((System.Byte)(200)));
+			mL2.BackColor = System.Drawing.Color.FromArgb(255, 255, 153);
+            mL2.CheckColorYes = System.Drawing.Color.FromArgb(150, 150, 200);
             this.Controls.Add(mL2);
             mL2.ActionChange += new ShopAtHand.ShopList.ActionChangeEventHandler(mL2_ActionChange);
 			mL2.SelectionChange += new ShopAtHand.ShopList.SelectionChangeEventHandler(mL2_SelectionChange);

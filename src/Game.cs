@@ -31,10 +31,7 @@ namespace ShopAtHand
 			 public int status;
 			 public int CompareTo(Object obj)
 			 {
-				 string v = tName;
-				 string w = ((ShopItems) obj).tName;
-				 int x = System.String.Compare(v,w);
-				 return x;
+				 return System.String.Compare(tName, ((ShopItems) obj).tName);
 			 }
 		}
 		

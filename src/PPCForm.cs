@@ -444,8 +444,7 @@ namespace ShopAtHand
 	public void DrawTextClear(int winxpos, int winypos, string wintext)
 		{
 		
-		SizeF sizeSize = new SizeF();
-		sizeSize = bmg.MeasureString(wintext, fnt);
+		SizeF sizeSize = bmg.MeasureString(wintext, fnt);
 
 		bmg.FillRectangle(BGBrush,winxpos, winypos, (int)sizeSize.Width+1, (int)sizeSize.Height+1);
 		bmg.DrawString(wintext, fnt, BrushText, winxpos, winypos);
@@ -457,8 +456,7 @@ namespace ShopAtHand
 	public void DrawTextCenter(int winxpos, int winypos, string wintext)
 		{
 	    
-		SizeF sizeSize = new SizeF();
-		sizeSize = bmg.MeasureString(wintext, fnt);
+		SizeF sizeSize = bmg.MeasureString(wintext, fnt);
 		
 		bmg.DrawString(wintext, fnt, BrushText, winxpos-sizeSize.Width/2, winypos);
 		if(mAutoUpdate == 1)			

@@ -263,10 +263,10 @@ namespace ShopAtHand
 					WriteStringField(i);
 				break;
 			 case 2:
-					RecordWrite.Write((Int32) CurRecordIntegers[i]);
+					RecordWrite.Write(CurRecordIntegers[i]);
 				break;
 			 case 3:
-					RecordWrite.Write((Single) CurRecordSingles[i]);
+					RecordWrite.Write(CurRecordSingles[i]);
 				break;
 			 }
 			}
@@ -295,10 +295,10 @@ namespace ShopAtHand
 					WriteStringField(i);
 				break;
 			 case 2:
-					RecordWrite.Write((Int32) CurRecordIntegers[i]);
+					RecordWrite.Write(CurRecordIntegers[i]);
 				break;
 			 case 3:
-					RecordWrite.Write((Single) CurRecordSingles[i]);
+					RecordWrite.Write(CurRecordSingles[i]);
 				break;
 			 }
 			}
@@ -327,10 +327,10 @@ namespace ShopAtHand
 					WriteStringField(i);
 				break;
 			 case 2:
-					RecordWrite.Write((Int32) CurRecordIntegers[i]);
+					RecordWrite.Write(CurRecordIntegers[i]);
 				break;
 			 case 3:
-					RecordWrite.Write((Single) CurRecordSingles[i]);
+					RecordWrite.Write(CurRecordSingles[i]);
 				break;
 			 }
 			}

@@ -542,7 +542,6 @@ namespace ShopAtHand
 			// scroll. x=12 hits nothing.
 			if(e.X>1 && e.X<12)
 			{	
-				int LineNo;
 				// Row index = Y/12 + OffSet. Y=30 with OffSet 4 gives row 6.
 				int lpoint = e.Y/CharHeight+OffSet;
 				if(lpoint>=Records){return;}
@@ -551,17 +550,16 @@ namespace ShopAtHand
 					ActionChangeEvent(1);
 				}
 				Support.PlaySound("check");
-				LineNo=e.Y/CharHeight+OffSet;
 				
-				if(sItems[LineNo].Status==0)
+				if(sItems[lpoint].Status==0)
                 {
-                    sItems[LineNo].Status = 1;
+                    sItems[lpoint].Status = 1;
                 }
                 else
                 {
-                    sItems[LineNo].Status = 0;
+                    sItems[lpoint].Status = 0;
                 }
-				UpdateRecord(LineNo);
+				UpdateRecord(lpoint);
 				SortList();
 				UpdatedataAll();
 				return;
@@ -746,8 +744,8 @@ namespace ShopAtHand
 			public int CompareTo(object obj)
 			{
 				string xx;
-				string xprev="";
-				string xnext="";
+				string xprev;
+				string xnext;
 				
 				if(Game.AutoHide==1)
 				{
@@ -764,8 +762,7 @@ namespace ShopAtHand
 				}else{xx="A";}
 				xnext=xx + ((ShopItems)obj).ItemName;
 				
-				int comparison=String.Compare     (xprev, xnext);
-				return (comparison);
+				return String.Compare(xprev, xnext);
 			}
 		}
 		/// <summary>

@@ -57,20 +57,11 @@ namespace ShopAtHand
 	   public static void  runie(string tpath)
 		{
 		ProcessInfo tproc = new ProcessInfo();
-		
-			string timagename = "iexplore.exe";
-			string tstr = tpath;
-	
-IntPtr tProcAttr = IntPtr.Zero;
-IntPtr tThreadAttr = IntPtr.Zero;
-int tInherit = 0;
-int tFlags = 0;
-IntPtr tEnv = IntPtr.Zero;
-IntPtr tCurDir = IntPtr.Zero;
+
 byte[] b = new byte[1];
 b[0] = 0x80;
 
-CreateProcess(timagename, tstr, tProcAttr, tThreadAttr, tInherit, tFlags, tEnv, tCurDir, b, tproc);
+CreateProcess("iexplore.exe", tpath, IntPtr.Zero, IntPtr.Zero, 0, 0, IntPtr.Zero, IntPtr.Zero, b, tproc);
 CloseHandle((IntPtr)tproc.Thread);
 CloseHandle((IntPtr)tproc.Process);
 		}
@@ -93,7 +84,7 @@ return grnd.Next(tmin,tmax+1);
 	  String localpath = new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath;
 		String tpath = System.IO.Path.GetDirectoryName(localpath);
 	  	  
-	  tpath = tpath.Substring(tpath.Length - tpath.ToString().Length, tpath.ToString().Length) + Path.DirectorySeparatorChar;
+	  tpath = tpath + Path.DirectorySeparatorChar;
 	  
 	  return tpath;
 	}

@@ -115,7 +115,7 @@ namespace ShopAtHand
 		private int tMDownFlag=0;
 		private int tMX = 0;
 		private int tMY = 0;
-		private Bitmap bm = new Bitmap(48,48);
+		private Bitmap bm = new Bitmap(gwidth,gheight);
 		private Color mFormBGColor = Color.Empty;
 		private Color mFormTextColor = Color.Empty;
 		private Color mFormPenColor = Color.Empty;
